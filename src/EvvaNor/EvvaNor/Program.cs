@@ -14,7 +14,7 @@ namespace EvvaNor
             UTF8Encoding encoding = new UTF8Encoding(false);
             try
             {
-                IEnumerable<string> fileList = Directory.EnumerateFiles(@".\", "*.ini", SearchOption.AllDirectories);
+                IEnumerable<string> fileList = Directory.EnumerateFiles(".", "*.ini", SearchOption.AllDirectories);
                 if (fileList != null)
                 {
                     Console.Write("Beginning conversion process...\n");
@@ -78,7 +78,8 @@ namespace EvvaNor
                 Console.Write("Failed to build list of preset files. No presets were converted.\n");
             }
             Console.WriteLine("Press any key to exit.");
-            Console.ReadKey();
+            if (!Console.IsInputRedirected)
+                Console.ReadKey();
         }
     }
 }
