@@ -40,10 +40,10 @@ namespace EvvaNor
                                 content = sb.ToString();
                             }
 
-                            MatchCollection matches2 = Regex.Matches(content, "\\|[A-z]*[0-9]*\\]");
-                            foreach (Match match2 in matches2)
+                            MatchCollection flairMatches = Regex.Matches(content, "\\|[A-z]*[0-9]*\\]");
+                            foreach (Match flairMatch in flairMatches)
                             {
-                                string key = match2.Value.Replace("|", "").Replace("]", "");
+                                string key = flairMatch.Value.Replace("|", "").Replace("]", "");
                                 if (newFlairs.IndexOf(key) == -1)
                                     newFlairs.Add(key);
                             }
